@@ -1,0 +1,9 @@
+namespace GameJoltAPI
+{
+    #region Enums
+    public enum SessionStatus
+    {
+        Active, Idle
+    }
+    #endregion
+}
