@@ -18,9 +18,9 @@ namespace GameJoltAPI
 		//---------------------------------
 		//---------Default Values
 		//---------------------------------
-		private static readonly string _url_open = "https://gamejolt.com/api/game/v1/sessions/open/?format=dump";
-		private static readonly string _url_ping = "https://gamejolt.com/api/game/v1/sessions/ping/?format=dump";
-		private static readonly string _url_close = "https://gamejolt.com/api/game/v1/sessions/close/?format=dump";
+		private static string _url_open { get { return Settings.APIURL + "sessions/open/?format=dump"; } }
+		private static string _url_ping { get { return Settings.APIURL + "sessions/ping/?format=dump"; } }
+		private static string _url_close { get { return Settings.APIURL + "sessions/close/?format=dump"; } }
 
 		/// <summary>
 		/// Ping interval on new SessionClients

@@ -136,6 +136,12 @@ namespace GameJoltAPI
 
 		public static bool Validated { get { return _validated; } }
 
+		/// <summary>
+		/// Gets or sets the address every request starts from. It is read as each request is built;
+		/// the GAMEJOLT_API_URL environment variable can point it at another server.
+		/// </summary>
+		public static string APIURL { get; set; } = Environment.GetEnvironmentVariable("GAMEJOLT_API_URL") ?? "https://gamejolt.com/api/game/v1/";
+
 		public static bool AllowAPICalls
 		{
 			get
@@ -173,6 +179,8 @@ namespace GameJoltAPI
 		static void EAuthSuccess(object sender, EventArgs e)
 		{
 			_validated = true;
+			if (OnValidatedUser != null)
+				OnValidatedUser(null, new EventArgs());
 		}
 
 		/// <summary>

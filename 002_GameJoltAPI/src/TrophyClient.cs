@@ -20,12 +20,12 @@ namespace GameJoltAPI
         /// The fetch endpoint asks for a JSON reply, which EndFetchResult deserializes into a
         /// TrophyResult.
         /// </summary>
-        private static readonly string _url_fetch = "https://gamejolt.com/api/game/v1/trophies/?format=json";
+        private static string _url_fetch { get { return Settings.APIURL + "trophies/?format=json"; } }
         /// <summary>
         /// The award endpoint asks for the dump format, so EndAchievedResult reads only the reply's
         /// first character instead of parsing JSON.
         /// </summary>
-        private static readonly string _url_achieve = "https://gamejolt.com/api/game/v1/trophies/add-achieved/?format=dump";
+        private static string _url_achieve { get { return Settings.APIURL + "trophies/add-achieved/?format=dump"; } }
 
         #region Events
 

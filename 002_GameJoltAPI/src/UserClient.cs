@@ -24,8 +24,8 @@ namespace GameJoltAPI
 		//---------------------------------
 		//---------Default Values
 		//---------------------------------
-		private static readonly string _url_fetch = "https://gamejolt.com/api/game/v1/users/?format=json";
-		private static readonly string _url_auth = "https://gamejolt.com/api/game/v1/users/auth/?format=dump";
+		private static string _url_fetch { get { return Settings.APIURL + "users/?format=json"; } }
+		private static string _url_auth { get { return Settings.APIURL + "users/auth/?format=dump"; } }
 
 		//---------------------------------
 		//---------Public Events

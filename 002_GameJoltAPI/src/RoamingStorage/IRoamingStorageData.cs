@@ -1,0 +1,9 @@
+namespace GameJoltAPI.RoamingStorage
+{
+	/// <summary>
+	/// Marks the data kinds kept in roaming storage.
+	/// </summary>
+	interface IRoamingStorageData
+	{
+	}
+}
