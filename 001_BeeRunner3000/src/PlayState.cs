@@ -811,7 +811,7 @@ namespace Bee_Runner_3000
                     string u;
 
                     u = "";
-                    u = "http://gamejolt.com/api/game/v1/scores/add/";
+                    u = GameJoltAPI.Settings.APIURL + "scores/add/";
                     u += "?game_id=" + GameJoltAPI.Settings.GameID;
                     // The score field is the text shown on the board. The sort field carries the
                     // bare number used for ranking.
