@@ -64,7 +64,7 @@ namespace Tests
 				try { action(); done.SetResult(true); }
 				catch (Exception e) { done.SetException(e); }
 			});
-			Assert.True(done.Task.Wait(30000), "the game stopped");
+			Assert.True(Task.WhenAny(done.Task, Task.Delay(30000)).Result == done.Task, "the game stopped");
 			done.Task.GetAwaiter().GetResult();
 		}
 
