@@ -50,7 +50,8 @@ namespace Tests
 				Assert.True(Validate("alice", "alice-token"));
 				Settings.Username = "bob";
 				Assert.False(Settings.Validated);
-				Assert.Equal(2, changes);
+				// Each validation and each drop raises it once.
+				Assert.Equal(4, changes);
 			}
 			finally
 			{
@@ -108,6 +109,30 @@ namespace Tests
 			Assert.Equal("11", achieved.ID);
 			Assert.True(achieved.Achieved);
 			Assert.DoesNotContain(fetch(() => client.FetchTrophies(false)), t => t.ID == "11");
+		}
+
+		[Fact]
+		public void RequestsThatFailRaiseTheErrorEvents()
+		{
+			UseUser("alice", "alice-token");
+			var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			free.Start();
+			string url = Settings.APIURL;
+			Settings.APIURL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/api/game/v1/";
+			free.Stop();
+			try
+			{
+				var trophies = new TrophyClient();
+				Await<bool>(done => { trophies.OnFetchError += (s, e) => done.TrySetResult(true); trophies.FetchTrophies(null); });
+				Await<bool>(done => { trophies.OnAchievementError += (s, e) => done.TrySetResult(true); trophies.AchieveTrophy("11"); });
+				Assert.Null(FetchUsers(c => c.FetchUser()));
+				var users = new UserClient();
+				Await<bool>(done => { users.OnAuthenticationError += (s, e) => done.TrySetResult(true); users.AuthenticateUser(); });
+			}
+			finally
+			{
+				Settings.APIURL = url;
+			}
 		}
 
 		[Fact]

@@ -108,7 +108,7 @@ namespace Bee_Runner_3000
                 r2.Next(720, 4000));
 
             girlSprite.SetPos(
-                r.Next(0, (int)(720 - sharkBg.GetSize().X)),
+                r.Next(0, (int)(720 - girlSprite.GetSize().X)),
                 r2.Next(1400, 2500));
 
             // The girl stays hidden until the bear suit is worn. Update and MoveScene only show
@@ -203,6 +203,14 @@ namespace Bee_Runner_3000
 
             beeText = new Text(scoreText);
             sharkBagText = new Text(scoreText);
+
+            // The last run's sound instances are released before new ones are made.
+            if (sharkSoundInstance != null)
+            {
+                sharkSoundInstance.Dispose();
+                screamSoundInstance.Dispose();
+                beeTreeSoundInstance.Dispose();
+            }
 
             sharkSound = Singleton<StateManager>.Instance.m_currentGame.Content.Load<SoundEffect>("inthebag");
             sharkSoundInstance = sharkSound.CreateInstance();
@@ -857,7 +865,9 @@ namespace Bee_Runner_3000
                 string responseString = "";
                 try
                 {
-                    responseString = new System.IO.StreamReader(response.EndGetResponse(result).GetResponseStream()).ReadToEnd();
+                    using (System.Net.WebResponse webResponse = response.EndGetResponse(result))
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(webResponse.GetResponseStream()))
+                        responseString = reader.ReadToEnd();
                     System.Console.WriteLine("Send success!");
                 }
                 catch 

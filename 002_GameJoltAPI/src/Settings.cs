@@ -179,6 +179,8 @@ namespace GameJoltAPI
 		static void EAuthSuccess(object sender, EventArgs e)
 		{
 			_validated = true;
+			if (UserValidationChanged != null)
+				UserValidationChanged(null, new PropertyChangedEventArgs("Validated"));
 			if (OnValidatedUser != null)
 				OnValidatedUser(null, new EventArgs());
 		}

@@ -34,12 +34,14 @@ namespace GameJoltAPI
         /// </summary>
         public event TrophyEventHandler OnFetchComplete;
         /// <summary>
-        /// Also raised when the reply deserializes to null, in which case the sender is null.
+        /// Also raised when the request fails or the reply deserializes to null, in which case the
+        /// sender is null.
         /// </summary>
         public event EventHandler OnFetchError;
 
         /// <summary>
-        /// For both achievement events the sender is the raw reply text.
+        /// For both achievement events the sender is the raw reply text, or null when the request
+        /// fails.
         /// </summary>
         public event EventHandler OnAchievementComplete;
         public event EventHandler OnAchievementError;
@@ -141,13 +143,21 @@ namespace GameJoltAPI
             if (result.IsCompleted)
             {
                 HttpWebRequest req = result.AsyncState as HttpWebRequest;
+                TrophyResult tr = null;
 
-                WebResponse resp = req.EndGetResponse(result);
+                // A failed request or an unreadable reply leaves tr null, which raises OnFetchError.
+                try
+                {
+                    using (WebResponse resp = req.EndGetResponse(result))
+                    using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
+                    {
+                        string httpresult = reader.ReadToEnd();
 
-                string httpresult = new StreamReader(resp.GetResponseStream()).ReadToEnd();
-
-                // Deserialize the Results
-                TrophyResult tr = JsonConvert.DeserializeObject<TrophyResult>(httpresult);
+                        // Deserialize the Results
+                        tr = JsonConvert.DeserializeObject<TrophyResult>(httpresult);
+                    }
+                }
+                catch (Exception e) when (e is WebException || e is IOException || e is JsonException) { }
 
                 CallFetchCompleted(tr);
             }
@@ -187,15 +197,20 @@ namespace GameJoltAPI
             if (result.IsCompleted)
             {
                 HttpWebRequest req = result.AsyncState as HttpWebRequest;
+                string httpresult = null;
 
-                WebResponse resp = req.EndGetResponse(result);
-                
-                string httpresult = new StreamReader(resp.GetResponseStream()).ReadToEnd();
+                try
+                {
+                    using (WebResponse resp = req.EndGetResponse(result))
+                    using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
+                        httpresult = reader.ReadToEnd();
+                }
+                catch (Exception e) when (e is WebException || e is IOException) { }
 
 
-                // A reply starting with 's' or 'S' counts as success, and anything else raises the
-                // error event.
-                if (httpresult.ToLower()[0] == 's')
+                // A reply starting with 's' or 'S' counts as success, and anything else, or a failed
+                // request, raises the error event.
+                if (httpresult != null && httpresult.ToLower()[0] == 's')
                 {
                     if (OnAchievementComplete != null)
                         OnAchievementComplete(httpresult, new EventArgs());

@@ -94,7 +94,7 @@ namespace GameJoltAPI
 			foreach (string id in ids)
 				ids_str += id + ",";
 			//remove last comma
-			ids_str = ids_str.Substring(0, ids_str.Count() - 1);
+			if (ids_str.Length > 0) ids_str = ids_str.Substring(0, ids_str.Count() - 1);
 
 			FetchUserByID(ids_str);
 		}
@@ -154,8 +154,15 @@ namespace GameJoltAPI
 			if (result.IsCompleted)
 			{
 				var request = (HttpWebRequest)result.AsyncState;
-				var resString = new StreamReader(request.EndGetResponse(result).GetResponseStream()).ReadToEnd();
-				var res = JsonConvert.DeserializeObject<UserResult>(resString);
+				UserResult res = null;
+				//A failed request or an unreadable reply leaves res null, which raises OnFetchError
+				try
+				{
+					using (var response = request.EndGetResponse(result))
+					using (var reader = new StreamReader(response.GetResponseStream()))
+						res = JsonConvert.DeserializeObject<UserResult>(reader.ReadToEnd());
+				}
+				catch (Exception e) when (e is WebException || e is IOException || e is JsonException) { }
 				CallFetchCompleted(res);
 			}
 		}
@@ -192,8 +199,16 @@ namespace GameJoltAPI
 			if (result.IsCompleted)
 			{
 				var request = (HttpWebRequest)result.AsyncState;
-				var resString = new StreamReader(request.EndGetResponse(result).GetResponseStream()).ReadToEnd();
-				if (resString.ToLower()[0] == 's')
+				string resString = null;
+				//A failed request raises OnAuthenticationError with a null sender
+				try
+				{
+					using (var response = request.EndGetResponse(result))
+					using (var reader = new StreamReader(response.GetResponseStream()))
+						resString = reader.ReadToEnd();
+				}
+				catch (Exception e) when (e is WebException || e is IOException) { }
+				if (resString != null && resString.ToLower()[0] == 's')
 				{
 					if (OnAuthenticationComplete != null)
 						OnAuthenticationComplete(resString, new EventArgs());

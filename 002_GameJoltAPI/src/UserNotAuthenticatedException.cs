@@ -11,6 +11,6 @@ namespace GameJoltAPI
         /// <summary>
         /// Returns the same fixed text however the exception was created.
         /// </summary>
-        public string Message { get { return "You must Authenticate the current user before you use other methods of the API.\n\nIf you need help authenticating your users, please consult the CodePlex site at: https://trophyhelp.example/"; } }
+        public override string Message { get { return "You must Authenticate the current user before you use other methods of the API.\n\nIf you need help authenticating your users, please consult the CodePlex site at: https://trophyhelp.example/"; } }
     }
 }
