@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Net;
 using System.Threading;
 
 namespace GameJoltAPI
@@ -18,6 +21,24 @@ namespace GameJoltAPI
 		public static void FinishConnection()
 		{
 			_connection.Release();
+		}
+
+		/// <summary>
+		/// Ends the request and returns its reply's text, or null when the request or the reading
+		/// failed. The response is closed either way.
+		/// </summary>
+		public static string ReadResponse(HttpWebRequest request, IAsyncResult result)
+		{
+			try
+			{
+				using (WebResponse response = request.EndGetResponse(result))
+				using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+					return reader.ReadToEnd();
+			}
+			catch (Exception e) when (e is WebException || e is IOException)
+			{
+				return null;
+			}
 		}
 	}
 }

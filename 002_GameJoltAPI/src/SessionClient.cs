@@ -171,12 +171,8 @@ namespace GameJoltAPI
 			if (result.IsCompleted)
 			{
 				var request = (HttpWebRequest)result.AsyncState;
-				//Ends the request and frees its connection; the reply itself is not read
-				try
-				{
-					request.EndGetResponse(result).Dispose();
-				}
-				catch (WebException) { }
+				//Ends the request and frees its connection; the reply itself is not used
+				NetworkAccess.ReadResponse(request, result);
 			}
 		}
 	}

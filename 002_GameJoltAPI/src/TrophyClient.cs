@@ -143,21 +143,17 @@ namespace GameJoltAPI
             if (result.IsCompleted)
             {
                 HttpWebRequest req = result.AsyncState as HttpWebRequest;
-                TrophyResult tr = null;
 
+                string httpresult = NetworkAccess.ReadResponse(req, result);
+
+                // Deserialize the Results
                 // A failed request or an unreadable reply leaves tr null, which raises OnFetchError.
+                TrophyResult tr = null;
                 try
                 {
-                    using (WebResponse resp = req.EndGetResponse(result))
-                    using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
-                    {
-                        string httpresult = reader.ReadToEnd();
-
-                        // Deserialize the Results
-                        tr = JsonConvert.DeserializeObject<TrophyResult>(httpresult);
-                    }
+                    if (httpresult != null) tr = JsonConvert.DeserializeObject<TrophyResult>(httpresult);
                 }
-                catch (Exception e) when (e is WebException || e is IOException || e is JsonException) { }
+                catch (JsonException) { }
 
                 CallFetchCompleted(tr);
             }
@@ -197,15 +193,8 @@ namespace GameJoltAPI
             if (result.IsCompleted)
             {
                 HttpWebRequest req = result.AsyncState as HttpWebRequest;
-                string httpresult = null;
 
-                try
-                {
-                    using (WebResponse resp = req.EndGetResponse(result))
-                    using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
-                        httpresult = reader.ReadToEnd();
-                }
-                catch (Exception e) when (e is WebException || e is IOException) { }
+                string httpresult = NetworkAccess.ReadResponse(req, result);
 
 
                 // A reply starting with 's' or 'S' counts as success, and anything else, or a failed

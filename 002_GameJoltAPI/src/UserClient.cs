@@ -154,15 +154,14 @@ namespace GameJoltAPI
 			if (result.IsCompleted)
 			{
 				var request = (HttpWebRequest)result.AsyncState;
-				UserResult res = null;
+				var resString = NetworkAccess.ReadResponse(request, result);
 				//A failed request or an unreadable reply leaves res null, which raises OnFetchError
+				UserResult res = null;
 				try
 				{
-					using (var response = request.EndGetResponse(result))
-					using (var reader = new StreamReader(response.GetResponseStream()))
-						res = JsonConvert.DeserializeObject<UserResult>(reader.ReadToEnd());
+					if (resString != null) res = JsonConvert.DeserializeObject<UserResult>(resString);
 				}
-				catch (Exception e) when (e is WebException || e is IOException || e is JsonException) { }
+				catch (JsonException) { }
 				CallFetchCompleted(res);
 			}
 		}
@@ -199,15 +198,8 @@ namespace GameJoltAPI
 			if (result.IsCompleted)
 			{
 				var request = (HttpWebRequest)result.AsyncState;
-				string resString = null;
 				//A failed request raises OnAuthenticationError with a null sender
-				try
-				{
-					using (var response = request.EndGetResponse(result))
-					using (var reader = new StreamReader(response.GetResponseStream()))
-						resString = reader.ReadToEnd();
-				}
-				catch (Exception e) when (e is WebException || e is IOException) { }
+				var resString = NetworkAccess.ReadResponse(request, result);
 				if (resString != null && resString.ToLower()[0] == 's')
 				{
 					if (OnAuthenticationComplete != null)
