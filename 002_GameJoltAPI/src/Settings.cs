@@ -203,10 +203,10 @@ namespace GameJoltAPI
 		/// <returns>a string literal of the 32 character hexadecimal hash of the url signed with both url and GameKey</returns>
 		public static string Signiture(string url)
 		{
-			MD5 md5 = System.Security.Cryptography.MD5.Create();
+			MD5 md5 = MD5.Create();
 			// The key is appended after the full URL, so url must be exactly the string that is
 			// sent, before "&signature=" is added.
-			byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(url + GameKey));
+			byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(url + GameKey));
 
 			StringBuilder sb = new StringBuilder();
 			// Two lowercase hex digits per byte, keeping leading zeros: the 16 MD5 bytes give 32

@@ -127,11 +127,11 @@ namespace GameJoltAPI
 
             NetworkAccess.StartConnection();
             WebRequest request = HttpWebRequest.Create(_url);
-            (request as HttpWebRequest).Method = "GET";
+            request.Method = "GET";
 
             // The request is passed as the async state so the callback can call EndGetResponse on
             // it.
-            request.BeginGetResponse(new AsyncCallback(EndFetchResult), request as HttpWebRequest);
+            request.BeginGetResponse(new AsyncCallback(EndFetchResult), request);
         }
 
         private void EndFetchResult(IAsyncResult result)
@@ -181,9 +181,9 @@ namespace GameJoltAPI
 
             NetworkAccess.StartConnection();
             WebRequest request = HttpWebRequest.Create(_url);
-            (request as HttpWebRequest).Method = "GET";
+            request.Method = "GET";
 
-            request.BeginGetResponse(new AsyncCallback(EndAchievedResult), request as HttpWebRequest);
+            request.BeginGetResponse(new AsyncCallback(EndAchievedResult), request);
         }
 
         private void EndAchievedResult(IAsyncResult result)
