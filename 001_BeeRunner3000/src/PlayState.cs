@@ -816,10 +816,7 @@ namespace Bee_Runner_3000
                 // state.
                 if (GameJoltAPI.Settings.Username != "")
                 {
-                    string u;
-
-                    u = "";
-                    u = GameJoltAPI.Settings.APIURL + "scores/add/";
+                    string u = GameJoltAPI.Settings.APIURL + "scores/add/";
                     u += "?game_id=" + GameJoltAPI.Settings.GameID;
                     // The score field is the text shown on the board. The sort field carries the
                     // bare number used for ranking.
@@ -836,7 +833,7 @@ namespace Bee_Runner_3000
                     myRequest.Method = "GET";
                     // The request is asynchronous. The state change below goes ahead without
                     // waiting for the reply.
-                    myRequest.BeginGetResponse(new AsyncCallback(EndAchievedResult), myRequest);
+                    myRequest.BeginGetResponse(new AsyncCallback(EndScoreResult), myRequest);
                 }
             }
             else
@@ -855,19 +852,18 @@ namespace Bee_Runner_3000
         /// request and the console. Any error while reading the reply is reported as a failure, not
         /// thrown.
         /// </summary>
-        static void EndAchievedResult(IAsyncResult result)
+        static void EndScoreResult(IAsyncResult result)
         {
             System.Console.WriteLine("Sending!");
             GameJoltAPI.NetworkAccess.FinishConnection();
             if (result.IsCompleted)
             {
-                System.Net.HttpWebRequest response = (System.Net.HttpWebRequest)result.AsyncState;
-                string responseString = "";
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)result.AsyncState;
                 try
                 {
-                    using (System.Net.WebResponse webResponse = response.EndGetResponse(result))
+                    using (System.Net.WebResponse webResponse = request.EndGetResponse(result))
                     using (System.IO.StreamReader reader = new System.IO.StreamReader(webResponse.GetResponseStream()))
-                        responseString = reader.ReadToEnd();
+                        reader.ReadToEnd();
                     System.Console.WriteLine("Send success!");
                 }
                 catch 
